@@ -83,8 +83,8 @@ public class RuleTests
         {
             ItemDrop iron = Item("Iron", name: "$item_iron");
             // In the table at 2, though made of iron here.
-            Assert.Equal(2, Stages.Of(Recipe(Item("Top1"), Item("Bronze", name: "$item_bronze"))));
             Recipe(Item("Bronze", name: "$item_bronze"), iron);
+            Assert.Equal(2, Stages.Of(Recipe(Item("Top1"), Item("Bronze", name: "$item_bronze"))));
 
             // Three recipe levels below the top are traced; a fourth is not.
             Recipe(Item("Chain3", name: "$c3"), iron);

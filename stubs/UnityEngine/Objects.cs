@@ -18,11 +18,6 @@ public class Object
 public class Component : Object
 {
     public GameObject gameObject { get; internal set; }
-
-    public T GetComponent<T>() where T : class
-    {
-        return gameObject.GetComponent<T>();
-    }
 }
 
 public class MonoBehaviour : Component
@@ -38,7 +33,7 @@ public class GameObject : Object
         this.name = name;
     }
 
-    public string name { get; set; }
+    public string name { get; }
 
     // As the engine does, a new component's Awake runs at once, and from then on it lives in every frame.
     public T AddComponent<T>() where T : Component, new()
