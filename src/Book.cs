@@ -223,7 +223,7 @@ namespace RecipeBook
             _dirty = true;
         }
 
-        private static GUIStyle _bg, _panel, _title, _text, _small, _row, _rowSel, _tab, _tabOn, _chip, _head, _link;
+        private static GUIStyle _bg, _panel, _title, _text, _small, _row, _rowSel, _tab, _tabOn, _chip, _head, _link, _tip;
 
         private static void Styles()
         {
@@ -260,6 +260,7 @@ namespace RecipeBook
             _chip = new GUIStyle(_tab) { fontSize = 13, padding = new RectOffset(4, 4, 2, 2) };
             // A 36-pixel left padding fits the 24-pixel material icon drawn at x + 5.
             _link = new GUIStyle(_row) { fontSize = 15, padding = new RectOffset(36, 6, 2, 2) };
+            _tip = new GUIStyle(_small) { normal = { background = Tex(new Color(0, 0, 0, 0.85f)), textColor = Color.white }, padding = new RectOffset(6, 6, 3, 3) };
         }
 
         internal static void Draw()
@@ -488,8 +489,7 @@ namespace RecipeBook
             if (!string.IsNullOrEmpty(GUI.tooltip))
             {
                 Vector2 m = Event.current.mousePosition;
-                GUI.Label(new Rect(m.x + 14, m.y + 14, 260, 24), GUI.tooltip,
-                    new GUIStyle(_small) { normal = { background = Tex(new Color(0, 0, 0, 0.85f)), textColor = Color.white }, padding = new RectOffset(6, 6, 3, 3) });
+                GUI.Label(new Rect(m.x + 14, m.y + 14, 260, 24), GUI.tooltip, _tip);
             }
 
             GUI.matrix = old;

@@ -151,8 +151,10 @@ internal static class Stages
             }
         }
 
-        // The default of 1 is cached too, so untraceable items aren't searched again.
-        Cache[key] = s;
+        // Only a trace begun at the top is cached: a deeper one is cut short by the depth limit, so
+        // its value can be too low. The default of 1 is cached too, so untraceable items aren't
+        // searched again.
+        if (depth == 0) Cache[key] = s;
         return s;
     }
 

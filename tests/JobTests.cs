@@ -108,6 +108,10 @@ public class JobTests
         string screen = Game.Run("key I", "point Swamp");
         Game.Shows(screen, "[Any stage]", "[Meadows]", "[Black Forest]", "[Swamp]", "[Copper]");
         Game.Shows(screen, "Swamp · after The Elder", "-- book open · cursor free, shown · movement off · hotkeys off · wheel 0 · panels: none · day 5");
+        // A tooltip held over many frames builds nothing that is kept for good.
+        int kept = Engine.Kept.Count;
+        Game.Run("point Swamp", "point Swamp");
+        Assert.Equal(kept, Engine.Kept.Count);
         Game.Shows(Game.Run("click Swamp"), "[Rivets]", "Forge lv 2", Placeholder);
         Assert.DoesNotContain("[Torch]", Game.Run("wait 0"));
         Assert.Contains("[Torch]", Game.Run("click Swamp"));

@@ -9,9 +9,10 @@ namespace UnityEngine;
 
 public class Object
 {
-    // There are no scenes to unload here, so nothing is destroyed either way.
+    // There are no scenes to unload here; the engine holds such objects for the rest of the run.
     public static void DontDestroyOnLoad(Object target)
     {
+        Engine.Kept.Add(target);
     }
 }
 
@@ -60,6 +61,9 @@ public static class Engine
 
     // What went wrong in the last frame: exceptions, unpaired layout groups, a click or typing that found no control.
     public static List<string> Errors { get; } = new List<string>();
+
+    // Objects kept across scene loads, which only destroying them would free.
+    public static List<Object> Kept { get; } = new List<Object>();
 
     // A pressed key is down for the next frame only.
     public static void Press(KeyCode key)
