@@ -1,6 +1,3 @@
-using System;
-using HarmonyLib;
-
 namespace RecipeBook;
 
 // Sorts items onto the catalog's shelves. A few prefab names are checked

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
-using BepInEx;
 using HarmonyLib;
 using UnityEngine;
 
@@ -76,7 +74,7 @@ internal static class Unlocks
         _next = Time.time + 3f;
 
         // If the private field is missing or has another type, no check runs.
-        if (KnownField?.GetValue(p) is not System.Collections.Generic.HashSet<string> known)
+        if (KnownField?.GetValue(p) is not HashSet<string> known)
         {
             return;
         }
@@ -126,7 +124,7 @@ internal static class Unlocks
         var logged = Load(p);
         foreach (string n in current)
         {
-            // A found keeps its record across a relog.
+            // A recipe already logged keeps its record across a relog.
             if (!known.Contains(n) && !logged.ContainsKey(n))
             {
                 Add(p, n);
