@@ -359,7 +359,7 @@ namespace RecipeBook
 
             GUILayout.BeginHorizontal();
             if (GUILayout.Button("Any stage", _stage == 0 ? _tabOn : _chip)) { _stage = 0; _dirty = true; }
-            for (int s = 1; s <= 7; s++)
+            for (int s = 1; s <= Stages.Count; s++)
             {
                 // The row break before stage 5 happens before the Present check, so the layout
                 // groups stay balanced even when stage 5 has no recipes.
