@@ -56,8 +56,7 @@ public class Plugin : BaseUnityPlugin
             return;
         }
 
-        KeyboardShortcut shortcut = Key.Value;
-        if (shortcut.MainKey == KeyCode.None || !Key.Value.IsDown())
+        if (Key.Value.MainKey == KeyCode.None || !Key.Value.IsDown())
         {
             return;
         }
